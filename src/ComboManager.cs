@@ -143,6 +143,10 @@ public class ComboManager : MonoBehaviour
 
         switch (digit)
         {
+            case 0:
+                // A round ten such as 10 or 20 is its tens object alone.
+                activeNumber = activeSecondDigit;
+                break;
             case 1:
                 // A lone 1 uses the hit label; after a tens figure, as in 21, the digit object
                 // streak1 is used.
