@@ -304,7 +304,7 @@ namespace UnityEngine
 
         public static void Reset()
         {
-            all.Clear();
+            all.ToList().ForEach(Object.Destroy);
             routines.Clear();
             operations.Clear();
             keys.Clear();
