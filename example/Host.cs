@@ -34,12 +34,14 @@ public static class Host
         AdManager.Instance.Init();
         if (PlayerPrefs.GetString("CharacterChosenName") == "")
             PlayerPrefs.SetString("CharacterChosenName", "Shinobi");
-        Load(2, () =>
-        {
-            GameManager.Instance.StartGame();
-            GameManager.Instance.PlayInGameLoop();
-        });
+        PlayGame();
     }
+
+    static void PlayGame() => Load(2, () =>
+    {
+        GameManager.Instance.StartGame();
+        GameManager.Instance.PlayInGameLoop();
+    });
 
     static void Load(int index, Action then)
     {
@@ -102,11 +104,7 @@ public static class Host
                 if (SceneManager.GetActiveScene().name != "Main Menu")
                     Console.WriteLine("Not on the main menu");
                 else
-                    Load(2, () =>
-                    {
-                        GameManager.Instance.StartGame();
-                        GameManager.Instance.PlayInGameLoop();
-                    });
+                    PlayGame();
                 return;
             case "show":
                 Show();

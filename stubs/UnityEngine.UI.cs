@@ -28,7 +28,18 @@ namespace UnityEngine.UI
         {
             Action listeners;
             public void AddListener(Action call) => listeners += call;
-            public void Invoke() => listeners?.Invoke();
+            // As the engine does, an exception in a listener is logged and the game goes on.
+            public void Invoke()
+            {
+                try
+                {
+                    listeners?.Invoke();
+                }
+                catch (Exception e)
+                {
+                    Debug.Log("Exception: " + e);
+                }
+            }
         }
     }
 }
