@@ -124,10 +124,10 @@ public static class Host
         {
             Text text = g.GetComponent<Text>();
             Image image = g.GetComponent<Image>();
-            bool button = g.GetComponent<Button>() != null;
-            if (text != null || (image != null && image.enabled) || button || g.name.EndsWith("Canvas"))
+            bool button = g.GetComponent<Button>() != null, picture = image != null && image.enabled;
+            if (text != null || picture || button || g.name.EndsWith("Canvas"))
                 Console.WriteLine("  " + g.name + (text != null ? ": \"" + text.text + "\"" : "") + (button ? " [button]" : "")
-                    + (image != null && image.enabled ? " fill=" + image.fillAmount.ToString("0.00") + " alpha=" + image.color.a.ToString("0.00") : ""));
+                    + (picture ? " fill=" + image.fillAmount.ToString("0.00") + " alpha=" + image.color.a.ToString("0.00") : ""));
         }
     }
 

@@ -349,7 +349,7 @@ namespace UnityEngine
             Time.realtimeSinceStartup += seconds;
             foreach (AsyncOperation op in operations.ToList())
                 op.Tick();
-            foreach (MonoBehaviour b in Running().Where(b => !b.started))
+            foreach (MonoBehaviour b in Running().Where(b => b && !b.started))
             {
                 b.started = true;
                 Call(b, "Start");
