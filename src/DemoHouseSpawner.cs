@@ -31,6 +31,9 @@ public class DemoHouseSpawner : MonoBehaviour
 
     private void SpawnHouse()
     {
+        // After a retry the player found at Start was the old scene's, since unloaded.
+        if (!playerTransform)
+            playerTransform = GameObject.FindGameObjectWithTag("Player").transform;
         // Placed 15 to 20 units ahead of the player, e.g. player x 100 gives x between 115 and
         // 120.
         spawnDistance = Random.Range(minSpawnDistance, maxSpawnDistance);
@@ -41,6 +44,8 @@ public class DemoHouseSpawner : MonoBehaviour
 
     private void SpawnTreeHouse()
     {
+        if (!playerTransform)
+            playerTransform = GameObject.FindGameObjectWithTag("Player").transform;
         spawnDistance = Random.Range(minSpawnDistance, maxSpawnDistance);
         GameObject h = Instantiate(treehousePrefab);
         h.transform.SetParent(transform);

@@ -114,6 +114,18 @@ public class GameManager : MonoBehaviour
         Instance = this;
     }
 
+    // This game's ad handlers, released when its scene is unloaded so that they don't pile up.
+    System.Action<string, bool> adCompleted, adSkipped, adDisplayed;
+    System.Action<string, bool, string> adFailed;
+
+    void OnDestroy()
+    {
+        VideoAd.AdCompletedEvent -= adCompleted;
+        VideoAd.AdFailedToShowEvent -= adFailed;
+        VideoAd.AdSkippedEvent -= adSkipped;
+        VideoAd.AdDisplayedEvent -= adDisplayed;
+    }
+
     bool restartReady = false;
     bool restart = false;
 
@@ -146,19 +158,22 @@ public class GameManager : MonoBehaviour
 
         audio = GetComponent<AudioSource>();
 
-        VideoAd.AdCompletedEvent += (screenName, arg2) => {
-            Debug.Log ("Ad completed: " + screenName);
-			Instance.SaveMe ();
+        VideoAd.AdCompletedEvent += adCompleted = (screenName, arg2) => {
+            if (screenName == "SaveMeVid")
+            {
+                Debug.Log ("Ad completed: " + screenName);
+                Instance.SaveMe ();
+            }
 		};
-        VideoAd.AdFailedToShowEvent += (screenName, arg2, arg3) => {
+        VideoAd.AdFailedToShowEvent += adFailed = (screenName, arg2, arg3) => {
             Debug.Log ("Ad failed to show: " + screenName);
             Instance.OnSaveMeAdFail();
         };
-        VideoAd.AdSkippedEvent += (screenName, arg2) => {
+        VideoAd.AdSkippedEvent += adSkipped = (screenName, arg2) => {
             Debug.Log ("Ad skipped: " + screenName);
             Instance.OnSaveMeAdFail();
         };
-        VideoAd.AdDisplayedEvent += (screenName, arg2) => {
+        VideoAd.AdDisplayedEvent += adDisplayed = (screenName, arg2) => {
             if (screenName == "SaveMeVid")
             {
                 Debug.Log("Ad displayed: " + screenName);
@@ -457,9 +472,11 @@ public class GameManager : MonoBehaviour
     void ActivateMainMenu()
     {
         SceneManager.LoadSceneAsync(1);
-        SceneManager.activeSceneChanged += (arg0, arg1) => {
+        UnityEngine.Events.UnityAction<Scene, Scene> onSceneChanged = null;
+        SceneManager.activeSceneChanged += onSceneChanged = (arg0, arg1) => {
             if (arg1.name == "Main Menu")
             {
+                SceneManager.activeSceneChanged -= onSceneChanged;
                 Time.timeScale = 1f;
                 PopupManager.HideBlackBackground();
             }
@@ -475,7 +492,7 @@ public class GameManager : MonoBehaviour
     {
         Flurry.Instance.LogEvent("Level_completed", new Dictionary<string, string> {
             { "time_elapsed", ElapsedTime.ToString() },
-            { "coins_collected", coinScore.text },
+            { "coins_collected", playerReference.GetComponent<Player>().coinsCollected.ToString() },
             { "distance_covered", distanceTravelled.ToString() },
             { "no_of_kills", killCount.ToString() },
         });

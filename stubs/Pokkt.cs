@@ -46,8 +46,7 @@ namespace Pokkt
                     return;
                 }
                 AdDisplayedEvent?.Invoke(screenName, rewarded);
-                if (rewarded)
-                    AdCompletedEvent?.Invoke(screenName, rewarded);
+                AdCompletedEvent?.Invoke(screenName, rewarded);
             }
 
             internal static void Reset()

@@ -4,6 +4,11 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
+namespace UnityEngine.Events
+{
+    public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
+}
+
 namespace UnityEngine.SceneManagement
 {
     public enum LoadSceneMode { Single, Additive }
@@ -21,7 +26,7 @@ namespace UnityEngine.SceneManagement
         static readonly List<Scene> scenes = new List<Scene>();
         static Scene active;
 
-        public static event Action<Scene, Scene> activeSceneChanged;
+        public static event Events.UnityAction<Scene, Scene> activeSceneChanged;
 
         public static Scene GetActiveScene() => active;
 

@@ -29,6 +29,7 @@ namespace UnityEngine
                 g.transform.SetParent(null);
                 foreach (GameObject d in g.Tree().ToList())
                 {
+                    d.components.OfType<MonoBehaviour>().Where(b => b.awoken).ToList().ForEach(b => Engine.Call(b, "OnDestroy"));
                     d.destroyed = true;
                     d.components.ForEach(c => c.destroyed = true);
                     Engine.all.Remove(d);

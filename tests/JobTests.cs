@@ -294,6 +294,8 @@ public class JobTests
         Assert.Equal(0, PlayerPrefs.GetInt("UseHS"));
         Assert.Single(Engine.Live(), g => g.tag == "Player");
         Assert.DoesNotContain("BlackBackground", Show());
+        Then("key X;click SaveMeVideo");
+        Assert.Equal(1, Count("Ad completed: SaveMeVid"));
     }
 
     [Fact]
@@ -316,6 +318,7 @@ public class JobTests
         Assert.DoesNotContain("Pokkt: show AdVid", output);
         Play("key X;key Escape", "pref ExitedTimes 2");
         Assert.Contains("Pokkt: show AdVid", output);
+        Assert.True(Game.isDead);
         Play("offline;key X;key Escape", "pref ExitedTimes 2");
         Assert.DoesNotContain("Pokkt: show AdVid", output);
     }
@@ -339,6 +342,10 @@ public class JobTests
         Assert.InRange(house.position.x - Player.transform.position.x, 14f, 20f);
         Then("wait 4");
         Assert.Equal(2.8f, Engine.Live().Single(g => g.name == "TreeHouse").transform.position.y);
+
+        Play("wait 3;key X;wait 5.5;click Retry;wait 2.1");
+        house = Engine.Live().Single(g => g.name == "House").transform;
+        Assert.InRange(house.position.x - Player.transform.position.x, 14f, 20f);
     }
 
     [Fact]
