@@ -399,7 +399,6 @@ public class GameManager : MonoBehaviour
     IEnumerator RetryPreload()
     {
         Scene currScene = SceneManager.GetActiveScene();
-        Scene protoScene = SceneManager.GetSceneByBuildIndex(2);
             restartOperation = SceneManager.LoadSceneAsync(2, LoadSceneMode.Additive);
             restartOperation.allowSceneActivation = false;
 

@@ -30,8 +30,6 @@ namespace UnityEngine.SceneManagement
 
         public static Scene GetActiveScene() => active;
 
-        public static Scene GetSceneByBuildIndex(int index) => scenes.FirstOrDefault(s => s.buildIndex == index);
-
         public static AsyncOperation LoadSceneAsync(int index, LoadSceneMode mode = LoadSceneMode.Single) => new AsyncOperation(() => Load(index, mode));
 
         public static AsyncOperation UnloadSceneAsync(Scene scene) => new AsyncOperation(() => Unload(scene));
