@@ -198,7 +198,7 @@ public class GameManager : MonoBehaviour
         ShopManager.BuyableCharacter info = ShopManager.GetBoughtItem(PlayerPrefs.GetString("CharacterChosenName")) as ShopManager.BuyableCharacter;
         if (!info.unlocked)
             info = ShopManager.GetBoughtItem("Shinobi") as ShopManager.BuyableCharacter;
-        return Instantiate(info.prefab, position, Quaternion.identity) as GameObject; 
+        return Instantiate(info.prefab, position, Quaternion.identity);
     }
 
     #endregion
@@ -287,13 +287,12 @@ public class GameManager : MonoBehaviour
             distanceTravelled += DoubleHeadStartDistance;
         }
 
-		string val = distanceTravelled.ToString ();
-		distanceText.text = val;
+        distanceText.text = distanceTravelled.ToString();
     }
 
     public void SpawnCoin(Transform t, int val)
     {
-        GameObject coin = (GameObject)Instantiate (CoinPrefab);
+        GameObject coin = Instantiate(CoinPrefab);
         coin.transform.position = t.position;
         coin.GetComponent<Coin>().coinValue = val;
     }
@@ -597,7 +596,7 @@ public class GameManager : MonoBehaviour
                     maxBuyableUnlocked.Add(bought.name, 0);
                 }
 
-            if (bought.unlocked == false && maxBuyableUnlocked[bought.name] != (1) && CheckCanAffordRightNow(bought.price))
+            if (bought.unlocked == false && maxBuyableUnlocked[bought.name] != 1 && CheckCanAffordRightNow(bought.price))
             {
                 maxBuyableUnlocked[bought.name] = 1;
                 if (!initialCheck)
