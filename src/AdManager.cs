@@ -23,7 +23,7 @@ public class AdManager : MonoBehaviour
     public void Init()
     {
         // Makes repeat calls no-ops.
-        if (connected == true)
+        if (connected)
             return;
 
         //Set API keys and other settings

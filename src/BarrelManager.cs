@@ -25,7 +25,7 @@ public class BarrelManager : MonoBehaviour, UnityPooler.IGameObjectPoolable
     {
         b_anim = GetComponent<Animator>();
 
-        gameObject.GetComponent<BarrelManager>().ResetAnimationState();
+        ResetAnimationState();
     }
 
     private void FixedUpdate()
@@ -40,7 +40,7 @@ public class BarrelManager : MonoBehaviour, UnityPooler.IGameObjectPoolable
                 b_anim = GetComponent<Animator>();
                 GetComponent<Collider2D>().enabled = true;
 
-                gameObject.GetComponent<BarrelManager>().ResetAnimationState();
+                ResetAnimationState();
             }
         }
     }
