@@ -107,7 +107,7 @@ public class GameManager : MonoBehaviour
     public bool tutorialTestMode = false;
     public bool gameStarted = false;
 
-	#region optimization
+	#region initialization
 
     void Awake()
     {
@@ -452,10 +452,10 @@ public class GameManager : MonoBehaviour
                 if(exit)
                 {
                     Analytics.Flurry.Instance.LogEvent("Btn_home");
-			        int exitedTimes2 = PlayerPrefs.GetInt ("ExitedTimes", 0);
-                    exitedTimes2 += 1;
-                    PlayerPrefs.SetInt("ExitedTimes", exitedTimes2);
-                    if (exitedTimes2 % 3 == 0 && StatsManager.isInternetAvailable)
+			        int exitedTimes = PlayerPrefs.GetInt ("ExitedTimes", 0);
+                    exitedTimes += 1;
+                    PlayerPrefs.SetInt("ExitedTimes", exitedTimes);
+                    if (exitedTimes % 3 == 0 && StatsManager.isInternetAvailable)
                     {
                         VideoAd.ShowNonRewarded("AdVid");
                     }
@@ -471,8 +471,8 @@ public class GameManager : MonoBehaviour
     {
         SceneManager.LoadSceneAsync(1);
         UnityEngine.Events.UnityAction<Scene, Scene> onSceneChanged = null;
-        SceneManager.activeSceneChanged += onSceneChanged = (arg0, arg1) => {
-            if (arg1.name == "Main Menu")
+        SceneManager.activeSceneChanged += onSceneChanged = (previousScene, activeScene) => {
+            if (activeScene.name == "Main Menu")
             {
                 SceneManager.activeSceneChanged -= onSceneChanged;
                 Time.timeScale = 1f;
